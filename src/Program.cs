@@ -298,7 +298,7 @@ class Program
         string backupFilePath = Path.Combine(folderPath, backupFileName);
 
         // Copy the selected file as a backup
-        File.Copy(selectedFilePath, backupFilePath);
+        File.Copy(selectedFilePath, backupFilePath, true);
 
         // Open the selected file and resize it
         using (FileStream fs = File.Open(selectedFilePath, FileMode.OpenOrCreate))
@@ -324,8 +324,8 @@ class Program
         string backupFilePath = Path.Combine(folderPath, backupFileName);
 
         // The backup goes into TRACE48 under the source file's base name, whatever folder the
-        // source came from. A second backup of the same name throws here.
-        File.Copy(selectedFilePath, backupFilePath);
+        // source came from.
+        File.Copy(selectedFilePath, backupFilePath, true);
         Console.WriteLine("Backup created successfully: " + backupFilePath);
     }
 

@@ -139,17 +139,23 @@ public class ProgramTests : IDisposable
         Troubleshoot("3\n0\n", "Invalid file size. Exiting...");
         Assert.Equal(sampleBytes, File.ReadAllBytes(sample));
 
+        Directory.CreateDirectory(trace48);
+        File.WriteAllBytes(backup, new byte[] { 1, 2, 3 });
         Troubleshoot("3\n2\n", "File resized successfully. Backup created: " + backup);
         Assert.Equal(2048, new FileInfo(sample).Length);
         Assert.Equal(sampleBytes, File.ReadAllBytes(backup));
     }
 
     [Fact]
-    public void CreateBackupCopiesTheFile()
+    public void CreateBackupReplacesAnEarlierBackup()
     {
         string backup = Path.Combine(trace48, "sample_BACKUP.bin");
         Troubleshoot("4\n", "Backup created successfully: " + backup);
         Assert.Equal(sampleBytes, File.ReadAllBytes(backup));
+
+        File.WriteAllBytes(sample, new byte[] { 7, 8, 9 });
+        Troubleshoot("4\n", "Backup created successfully: " + backup);
+        Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes(backup));
     }
 
     [Fact]
