@@ -305,7 +305,7 @@ class Program
         {
             // SetLength cuts the file when the new size is smaller and extends it when larger. For
             // example, 4 KB gives 4096 bytes.
-            fs.SetLength(newFileSize * 1024); // Multiply by 1024 to convert KB to bytes
+            fs.SetLength(newFileSize * 1024L); // Multiply by 1024 to convert KB to bytes
         }
 
         Console.WriteLine("File resized successfully. Backup created: " + backupFilePath);

@@ -144,6 +144,9 @@ public class ProgramTests : IDisposable
         Troubleshoot("3\n2\n", "File resized successfully. Backup created: " + backup);
         Assert.Equal(2048, new FileInfo(sample).Length);
         Assert.Equal(sampleBytes, File.ReadAllBytes(backup));
+
+        Troubleshoot("3\n2097152\n", "File resized successfully.");
+        Assert.Equal(2147483648L, new FileInfo(sample).Length);
     }
 
     [Fact]
