@@ -37,7 +37,7 @@ class Program
         string fileExtension = Console.ReadLine();
 
         Console.WriteLine("Enter file size in KB (1KB - 100000KB): ");
-        // This range bounds the buffer allocated in CreateVirtualHardDisk.
+        // This range bounds the buffer allocated in CreateRandomDataFile.
         if (!int.TryParse(Console.ReadLine(), out int fileSize) || fileSize < 1 || fileSize > 100000)
         {
             Console.WriteLine("Invalid file size. Exiting...");
@@ -69,7 +69,7 @@ class Program
             string fileName = $"TraceDumpFile_{i}{fileExtension}";
             string filePath = Path.Combine(folderPath, fileName);
 
-            CreateVirtualHardDisk(filePath, fileSize, fileExtension);
+            CreateRandomDataFile(filePath, fileSize, fileExtension);
         }
 
         Console.WriteLine("Files created and stored in " + folderPath);
@@ -367,7 +367,7 @@ class Program
         }
     }
 
-    static void CreateVirtualHardDisk(string filePath, int sizeInKB, string fileExtension)
+    static void CreateRandomDataFile(string filePath, int sizeInKB, string fileExtension)
     {
         // Print the path of the file to the console
         Console.WriteLine("File to be resized: " + filePath);
